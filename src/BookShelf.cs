@@ -103,7 +103,7 @@ public class TargetSerialization<T>
 public class ShelfGlobal
 {
 	public static STATE state;
-	public static HttpDownload httpDownloader;
+	public static HttpDownload httpDownloader = new HttpDownload ();
 
 	//Cover Panel Click
 	public static BookData current_select_book = null;

@@ -134,7 +134,7 @@ public class RwAR : MonoBehaviour
 		}
 	}
 
-    void OnDestory()
+    void OnDestroy()
     {
         if (targetList != null)
         {

@@ -1,0 +1,7 @@
+//Shelf state: a cover opens its book only while BLANK
+public enum STATE
+{
+	BLANK,
+	TIP,
+	DOWNLOADING
+}

@@ -1,5 +1,5 @@
-// Stand-in for the EasyAR tracker, a device (camera and image recognition) that can't run here. A target
-// that is bound and set up is loaded; the host says when the camera sees or loses the page of a target.
+// Stand-in for the EasyAR tracker, a device (camera and image recognition) that can't run here. A target that
+// is bound and set up with an image file that exists is loaded; the host says when the camera sees its page.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,8 +36,11 @@ namespace EasyAR
 		public bool SetupWithImage(string path, StorageType storageType, string name, Vector2 size)
 		{
 			targetName = name;
-			tracker.targets.Add(this);
-			TargetLoad?.Invoke(this, tracker, File.Exists(path));
+			bool loaded = File.Exists(path);
+			if (loaded) {
+				tracker.targets.Add(this);
+			}
+			TargetLoad?.Invoke(this, tracker, loaded);
 			return true;
 		}
 

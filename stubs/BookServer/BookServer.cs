@@ -17,7 +17,7 @@ public class BookServer
 
 	public static WebApplication Create(string folder, string url)
 	{
-		WebApplication app = WebApplication.Create();
+		WebApplication app = WebApplication.Create(new[] { "--Logging:LogLevel:Default=Warning" });
 		app.Urls.Add(url);
 		app.MapGet("/book/listBook", () => {
 			string books = Path.Combine(folder, "books.json");

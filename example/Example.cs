@@ -87,9 +87,14 @@ public static class Example
 		}
 	}
 
-	static GameObject Find(string name, int n = 0)
+	static IEnumerable<(string path, GameObject gameObject)> Scene()
 	{
-		return Active("", Engine.objects.Where(o => o.transform.parent == null)).Where(a => a.gameObject.name == name).Select(a => a.gameObject).ElementAtOrDefault(n);
+		return Active("", Engine.objects.Where(o => o.transform.parent == null));
+	}
+
+	static GameObject Find(string name, int n)
+	{
+		return Scene().Where(a => a.gameObject.name == name).Select(a => a.gameObject).ElementAtOrDefault(n);
 	}
 
 	//Runs a command, then one frame; returns what it prints
@@ -98,7 +103,9 @@ public static class Example
 		string[] words = line.Split(' ');
 		string arg = words.Length > 1 ? words[1] : "";
 		string output = "";
-		GameObject target = Find(arg, words.Length > 2 ? int.Parse(words[2]) : 0);
+		// slide drags the VideoSlider; click and tap name their object
+		string name = words[0] == "slide" ? "VideoSlider" : arg;
+		GameObject target = Find(name, words.Length > 2 ? int.Parse(words[2]) : 0);
 		MediaPlayer player = UnityEngine.Object.FindObjectOfType<MediaPlayer>();
 		switch (words[0]) {
 		case "click":
@@ -116,7 +123,6 @@ public static class Example
 			ARBuilder.Instance.ImageTrackerBehaviours.ForEach(t => t.Track(arg, words[0] == "see"));
 			break;
 		case "slide":
-			target = Find("VideoSlider");
 			target?.GetComponent<Slider>().value = float.Parse(arg, CultureInfo.InvariantCulture);
 			break;
 		case "video" when player != null:
@@ -138,7 +144,7 @@ public static class Example
 			break;
 		}
 		if (words[0] is "click" or "tap" or "slide" && target == null) {
-			output = "no active object " + arg + "\n";
+			output = "no active object " + name + "\n";
 		}
 		Engine.Frame();
 		return output;
@@ -148,7 +154,7 @@ public static class Example
 	public static string Show()
 	{
 		StringBuilder show = new StringBuilder();
-		foreach (var (path, gameObject) in Active("", Engine.objects.Where(o => o.transform.parent == null))) {
+		foreach (var (path, gameObject) in Scene()) {
 			show.Append(path);
 			RectTransform rect = gameObject.transform as RectTransform;
 			if (rect != null) {

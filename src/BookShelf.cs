@@ -202,8 +202,9 @@ public class BookShelf : MonoBehaviour
 		int count = 0;
 		foreach(BookData bookData in books)
 		{
-			// Three books go on each panel, so the fifth book (count 4) goes to Panel2.
-			GameObject shelfLayer = shelfPanels[count/3];
+			// Three books go on each panel, so the fifth book (count 4) goes to Panel2. Books past
+			// the twelfth go on Panel4.
+			GameObject shelfLayer = shelfPanels[Math.Min(count/3, shelfPanels.Length - 1)];
 			buildBook (bookData, shelfLayer);
 			count++;
 		}

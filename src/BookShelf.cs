@@ -275,6 +275,7 @@ public class BookShelf : MonoBehaviour
 		
 		WWW loader = new WWW ("file://" + url);
 		Texture2D m_Texture2D = loader.texture;
+		loader.Dispose ();
 
 		// The book is attached to the shelf only once both a texture and an Image exist. Otherwise
 		// it stays at the scene root.

@@ -326,7 +326,7 @@ namespace UnityEngine
 	}
 
 	//Finished at once: a GET through one HttpClient (which honours http_proxy), or a file:// read
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static HttpClient client = new HttpClient();
 		public string error;
@@ -352,6 +352,11 @@ namespace UnityEngine
 		public string text { get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); } }
 
 		public Texture2D texture { get { return bytes == null || bytes.Length == 0 ? null : new Texture2D { data = bytes }; } }
+
+		public void Dispose()
+		{
+			bytes = null;
+		}
 	}
 
 	//The host's side: the loaded scene's objects, the clock, the scenes it can build and the frame loop

@@ -106,8 +106,9 @@ public class RwARBtnAction : MonoBehaviour {
 	//On Help Button Click
 	public void onHelpBtnClick()
 	{
+		// An earlier pending close is stopped, so the panel shows for the full five seconds.
+		StopAllCoroutines ();
 		openNotice ();
-		// Each click starts another five-second close, and an earlier pending close still fires.
 		StartCoroutine (yieldCloseNotice());
 	}
 

@@ -110,6 +110,11 @@ namespace UnityEngine
 		{
 			Engine.Resume(this, routine);
 		}
+
+		public void StopAllCoroutines()
+		{
+			Engine.waiting.RemoveAll(w => w.owner == this);
+		}
 	}
 
 	public class Transform : Component, IEnumerable
@@ -367,7 +372,7 @@ namespace UnityEngine
 		public static float time;
 		public static bool quit;
 		internal static string sceneToLoad;
-		static List<(MonoBehaviour owner, IEnumerator routine, float due)> waiting = new List<(MonoBehaviour, IEnumerator, float)>();
+		internal static List<(MonoBehaviour owner, IEnumerator routine, float due)> waiting = new List<(MonoBehaviour, IEnumerator, float)>();
 
 		internal static IEnumerable<T> Active<T>()
 		{

@@ -9,6 +9,10 @@ public class RwAR : MonoBehaviour
 	/// Read by the error handler to reopen the current video.
 	/// </summary>
 	public static string _lastVideo = string.Empty;
+	/// <summary>
+	/// Where the error handler's reopened video is sought to once it is ready; -1 for none.
+	/// </summary>
+	float _resumeTimeMs = -1;
 
 	List<ImageTarget_StreamVideo> targetList;
 	public static MediaPlayer _mediaPlayer;
@@ -90,6 +94,10 @@ public class RwAR : MonoBehaviour
 		{
 		case MediaPlayerEvent.EventType.ReadyToPlay:
 			Debug.Log("Media Video Ready to Play...");
+			if (_resumeTimeMs >= 0) {
+				mp.Control.Seek(_resumeTimeMs);
+				_resumeTimeMs = -1;
+			}
 			break;
 		case MediaPlayerEvent.EventType.Started:
 			Debug.Log("Media Video Started ...");
@@ -110,13 +118,12 @@ public class RwAR : MonoBehaviour
 			_loadingPlane.SetActive(false);
 			break;
 		case MediaPlayerEvent.EventType.Error:
-			// The time is read before the last video is reopened, then sought to so playback
-			// continues near where it failed.
+			// The time is read before the last video is reopened, and sought to once it is ready to
+			// play, so playback continues near where it failed.
 			float current_time = mp.Control.GetCurrentTimeMs();
 			Debug.Log("Current time ms:" + current_time);
+			_resumeTimeMs = current_time;
 			mp.OpenVideoFromFile(MediaPlayer.FileLocation.AbsolutePathOrURL, _lastVideo, true);
-
-			mp.Control.Seek(current_time);
 			break;
 		}
 		Debug.Log ("Event : " + et.ToString ());

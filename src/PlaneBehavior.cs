@@ -21,8 +21,8 @@ public class PlaneBehavior : MonoBehaviour
 
 	void Start ()
 	{
-		// -1 is SleepTimeout.NeverSleep, so the screen stays on while watching.
-		Screen.sleepTimeout = -1;
+		// The screen stays on while watching.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	void Update(){

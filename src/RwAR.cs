@@ -28,7 +28,7 @@ public class RwAR : MonoBehaviour
 
     void Start()
     {
-		Screen.sleepTimeout = -1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
         targetList = new List<ImageTarget_StreamVideo>();
 
 		BookData bookData = ShelfGlobal.current_select_book;

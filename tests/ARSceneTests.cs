@@ -112,7 +112,7 @@ public class ARSceneTests : AppTest
 	{
 		Screen.sleepTimeout = 0;
 		OpenBook(true);
-		Assert.Equal(-1, Screen.sleepTimeout);
+		Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
 		Do("key Escape");
 		Assert.True(Engine.quit);
 	}

@@ -290,6 +290,11 @@ namespace UnityEngine
 		public static int width = 1920, height = 1080, sleepTimeout;
 	}
 
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+	}
+
 	public static class Debug
 	{
 		public static void Log(object message)
